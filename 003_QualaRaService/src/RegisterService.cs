@@ -30,8 +30,8 @@ namespace QualaRa.Service
 				_log.Info($"register response received, length {str?.Length ?? 0}");
 				return str;
 			});
-			// Success means Status is OK. Result is returned either way.
-			return (resultJson.Status == ResponseStatus.OK,resultJson.Result);
+			// Success means Status is Success. Result is returned either way.
+			return (resultJson.Status == ResponseStatus.Success,resultJson.Result);
 		}
 	}
 }

@@ -68,7 +68,7 @@ namespace QualaRa.View
         private static ContainerBuilder ConfigureBuilder( this ContainerBuilder builder)
         {
             builder.RegisterType<Log4NetLog>().As<ILog>().SingleInstance();
-            builder.RegisterType<DefaultShowDialog>().As<IShowDialog>();
+            builder.RegisterType<Dialog.DefaultShowDialog>().As<IShowDialog>();
             builder.RegisterType<ConfigService>().As<IConfigService>();
             builder.RegisterType<RegisterService>().As<IRegisterService>();
             builder.RegisterType<MqttSignService>().As<ISignService>();

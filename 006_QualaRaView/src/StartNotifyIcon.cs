@@ -96,7 +96,7 @@ namespace QualaRa.View
                 _countDownView.Closed += (sender, args) => _countDownView = null;
                 // With the default isAlways, topmost is reasserted every second until the window
                 // closes.
-                _countDownView.SetTopMost();
+                TopMostExtensions.SetTopMost(_countDownView);
             }
             else
             {

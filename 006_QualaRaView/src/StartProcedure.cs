@@ -46,7 +46,7 @@ namespace QualaRa.View
             if (string.IsNullOrEmpty(sn))
             {
 
-                await DeviceErrorHint(DeviceErrorType.NotFond);
+                await DeviceErrorHint(DeviceErrorType.NoDevice);
                 return;
             }
 
@@ -69,7 +69,7 @@ namespace QualaRa.View
             // On failure nothing is saved and the network error dialog decides the next step.
             if (!isSuccess)
             {
-                await DeviceErrorHint(DeviceErrorType.Network);
+                await DeviceErrorHint(DeviceErrorType.NetWorkError);
                 return;
             }
             // The SN and sign are saved only after a successful register, so the next start finds
@@ -91,8 +91,8 @@ namespace QualaRa.View
         }
 
         /// <summary>
-        /// The user's choice picks the next step. Register reopens the registration dialog, Work
-        /// starts the tray, and None or any other value exits with code 0.
+        /// The user's choice picks the next step. Register reopens the registration dialog, Success
+        /// starts the tray, and Cancel or any other value exits with code 0.
         /// </summary>
         async Task DeviceErrorHint(DeviceErrorType errorType)
         {
@@ -108,11 +108,11 @@ namespace QualaRa.View
                     await RegisterDevice();
                     break;
 
-                case DeviceErrorResult.Work:
+                case DeviceErrorResult.Success:
                     await StartWork();
                     break;
 
-                case DeviceErrorResult.None:
+                case DeviceErrorResult.Cancel:
                 default:
                     System.Environment.Exit(0);
                     break;
@@ -130,9 +130,9 @@ namespace QualaRa.View
             }
 
             registViewModel.CreateWindow<RegistView>().RegisterDrag<RegistView>("BrTitle").RegisterCloseButton<RegistView>("BtnClose").ShowDialog();
-            // Closing the dialog before Status reaches Finish ends the process. Otherwise the app
+            // Closing the dialog before Status reaches RegistSuccess ends the process. Otherwise the app
             // would keep running with no window and no tray icon.
-            if (registViewModel.Status != RegistStatus.Finish)
+            if (registViewModel.Status != RegistStatus.RegistSuccess)
             {
                 System.Environment.Exit(0);
             }

@@ -11,12 +11,12 @@ namespace QualaRa.ViewModel
 {
     /// <summary>
     /// Dialog shown when the USB device is missing or fails; ErrorResult tells the caller how it
-    /// ended: None on cancel, ChangeUsb for a different device, ReTrySuccessful after registering
+    /// ended: Cancel on cancel, Register for a different device, Success after registering
     /// again.
     /// </summary>
     public class DeviceErrorHintViewModel : ViewModelBase, IModelClose, IModelCloseCompleted
     {
-        private DeviceErrorResult _errorResult = DeviceErrorResult.None;
+        private DeviceErrorResult _errorResult = DeviceErrorResult.Cancel;
         private readonly IConfigService _configService;
         private readonly IRegisterService _registerService;
         private readonly ISignService _signService;
@@ -83,7 +83,7 @@ namespace QualaRa.ViewModel
                 // than re-registered here.
                 if (_configService.GetSn() != deviceSn)
                 {
-                    _errorResult = DeviceErrorResult.ChangeUsb;
+                    _errorResult = DeviceErrorResult.Register;
                     this.Close();
                     return;
                 }
@@ -106,7 +106,7 @@ namespace QualaRa.ViewModel
                     return;
                 }
 
-                _errorResult = DeviceErrorResult.ReTrySuccessful;
+                _errorResult = DeviceErrorResult.Success;
                 this.Close();
             }
             catch (Exception e)

@@ -22,7 +22,7 @@ namespace QualaRa.ViewModel
         public CloseModel CloseModel { get; } = new CloseModel();
 
 
-        private RegistStatus _status = RegistStatus.Waiting;
+        private RegistStatus _status = RegistStatus.SearchSn;
 
         public RegistStatus Status
         {
@@ -57,7 +57,7 @@ namespace QualaRa.ViewModel
         /// </summary>
         private async void Previous()
         {
-            Status = RegistStatus.Waiting;
+            Status = RegistStatus.SearchSn;
             await SearchModel.StartGetSn();
         }
 
@@ -69,10 +69,10 @@ namespace QualaRa.ViewModel
         {
             var computerId = _configService.GetComputerId();
 
-            this.Status = RegistStatus.ModalCloseCenter;
+            this.Status = RegistStatus.Registing;
 
             var result = await Register(sn, computerId);
-            this.Status = result ? RegistStatus.RegisterResultPage : RegistStatus.RegisterError;
+            this.Status = result ? RegistStatus.RegistSuccess : RegistStatus.RegistFail;
         }
 
         private bool _isLoad;

@@ -51,7 +51,7 @@ namespace QualaRa.ViewModel
 
         private void InputSn()
         {
-            Status =SearchSnStatus.InputSn;
+            Status =SearchSnStatus.Input;
         }
 
         private async void ReGetSn()
@@ -80,7 +80,7 @@ namespace QualaRa.ViewModel
         public void SetSnResult(string sn)
         {
             Sn = sn;
-            Status = string.IsNullOrEmpty(sn) ? SearchSnStatus.GetSnError : SearchSnStatus.GetSnSuccess;
+            Status = string.IsNullOrEmpty(sn) ? SearchSnStatus.Error : SearchSnStatus.Success;
         }
 
         /// <summary>
@@ -88,17 +88,17 @@ namespace QualaRa.ViewModel
         /// </summary>
         public async Task StartGetSn()
         {
-            Status = SearchSnStatus.WaitGetSn;
+            Status = SearchSnStatus.Searching;
             var sn = await SnManager.GetSnAsync();
 
             if (string.IsNullOrEmpty(sn))
             {
-                Status = SearchSnStatus.GetSnError;
+                Status = SearchSnStatus.Error;
                 return;
             }
 
             Sn = sn;
-            Status = SearchSnStatus.GetSnSuccess;
+            Status = SearchSnStatus.Success;
         }
     }
 }
