@@ -1,6 +1,12 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using QualaRa.Common.Json;
+using QualaRa.Model.Config;
+using QualaRa.PlatformServer;
 using Xunit;
 
 namespace QualaRa.Tests
@@ -28,6 +34,53 @@ namespace QualaRa.Tests
             var root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ElleTia");
             if (Directory.Exists(root))
                 Directory.Delete(root, true);
+        }
+
+        /// <summary>
+        /// Plugs in the dongle stand-in's key with this serial; null unplugs it.
+        /// </summary>
+        public static void PlugKey(string sn)
+        {
+            var file = Path.Combine(AppContext.BaseDirectory, "secretdog.sn");
+            if (sn == null)
+                File.Delete(file);
+            else
+                File.WriteAllText(file, sn);
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// The stand-in server on a free port, with its shipped data or the given folder.
+        /// </summary>
+        public static StandInServer StartServer(out int port, string dataFolder = null)
+        {
+            port = FreePort();
+            return new StandInServer(port, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data"));
+        }
+
+        /// <summary>
+        /// The main program's appsettings.json with serviceUrl pointed at this port.
+        /// </summary>
+        public static AppSettingInfo Settings(int port)
+        {
+            var settings = JsonExtensions.JsonFromFile<AppSettingInfo>(Path.Combine(AppContext.BaseDirectory, "appsettings.json"));
+            settings.ServiceUrl = $"http://127.0.0.1:{port}/";
+            return settings;
+        }
+
+        public static async Task Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+                await Task.Delay(50);
+            Assert.True(condition());
         }
     }
 

@@ -1,0 +1,135 @@
+// Stand-in for the platform's web service (token and device registration) and the update server,
+// which can't be had: one HttpListener on 127.0.0.1, data from its data folder.
+// Usage: PlatformServer <port> [dataFolder]
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace QualaRa.PlatformServer
+{
+    public class StandInServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly JObject _data;
+        private readonly string _dataFolder;
+        private readonly ConcurrentDictionary<string, bool> _tokens = new ConcurrentDictionary<string, bool>();
+        private readonly ConcurrentDictionary<string, JObject> _devices = new ConcurrentDictionary<string, JObject>();
+
+        public StandInServer(int port, string dataFolder)
+        {
+            _dataFolder = dataFolder;
+            _data = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "server.json")));
+            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            _listener.Start();
+            Task.Run(Listen);
+        }
+
+        public static void Main(string[] args)
+        {
+            var dataFolder = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
+            using var server = new StandInServer(int.Parse(args[0]), dataFolder);
+            Console.WriteLine($"Listening on http://127.0.0.1:{args[0]}/ with data from {dataFolder}; Ctrl+C stops.");
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        private async Task Listen()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                _ = Task.Run(() => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            try
+            {
+                var request = context.Request;
+                var body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
+                switch (request.Url.AbsolutePath.Trim('/'))
+                {
+                    case "api/token":
+                        WriteJson(context, IssueToken(JObject.Parse(body)));
+                        break;
+                    case "api/wjshardware/register":
+                        WriteJson(context, Register(request.Headers["token"], JObject.Parse(body)));
+                        break;
+                    default:
+                        context.Response.StatusCode = 404;
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                context.Response.StatusCode = 500;
+            }
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// A token only for the tokenParam values in server.json.
+        /// </summary>
+        private JObject IssueToken(JObject param)
+        {
+            if (!JToken.DeepEquals(param, _data["tokenParam"]))
+                return Fail("token参数错误");
+            var token = Guid.NewGuid().ToString("N");
+            _tokens[token] = true;
+            return new JObject { ["status"] = 1, ["result"] = token };
+        }
+
+        /// <summary>
+        /// Registers an SN of the device list; the first registration makes the device, later ones
+        /// give the same device again.
+        /// </summary>
+        private JObject Register(string token, JObject param)
+        {
+            if (token == null || !_tokens.ContainsKey(token))
+                return Fail("token无效");
+            var sn = (string)param["deviceSN"];
+            if (sn == null || !_data["deviceSns"].Values<string>().Contains(sn))
+                return Fail("设备SN不存在");
+            var device = _devices.GetOrAdd(sn, _ => new JObject
+            {
+                ["productKey"] = _data["productKey"],
+                ["deviceName"] = "qr_" + sn,
+                ["deviceSecret"] = Guid.NewGuid().ToString("N"),
+                ["iotId"] = Guid.NewGuid().ToString("N"),
+            });
+            return new JObject { ["status"] = 1, ["result"] = device };
+        }
+
+        private static JObject Fail(string message)
+        {
+            return new JObject { ["status"] = 0, ["message"] = message };
+        }
+
+        private static void WriteJson(HttpListenerContext context, JObject json)
+        {
+            var bytes = Encoding.UTF8.GetBytes(json.ToString());
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+    }
+}
