@@ -1,5 +1,6 @@
-// Stand-in for the platform's web service (token and device registration) and the update server,
-// which can't be had: one HttpListener on 127.0.0.1, data from its data folder.
+// Stand-in for the platform's web service (token and device registration) and the update server
+// (update info, package download), which can't be had: one HttpListener on 127.0.0.1, data from
+// its data folder (server.json, and the release packages it names).
 // Usage: PlatformServer <port> [dataFolder]
 using System;
 using System.Collections.Concurrent;
@@ -69,6 +70,12 @@ namespace QualaRa.PlatformServer
                     case "api/wjshardware/register":
                         WriteJson(context, Register(request.Headers["token"], JObject.Parse(body)));
                         break;
+                    case "api/update/info":
+                        WriteJson(context, UpdateInfo(request.QueryString["version"]));
+                        break;
+                    case "api/update/download":
+                        Download(context, request.QueryString["attachmentId"]);
+                        break;
                     default:
                         context.Response.StatusCode = 404;
                         break;
@@ -113,6 +120,43 @@ namespace QualaRa.PlatformServer
                 ["iotId"] = Guid.NewGuid().ToString("N"),
             });
             return new JObject { ["status"] = 1, ["result"] = device };
+        }
+
+        /// <summary>
+        /// The newest release above the given version (status 0 is success for the updater), or
+        /// result null when there is none.
+        /// </summary>
+        private JObject UpdateInfo(string version)
+        {
+            var current = Version.Parse(version);
+            var newest = _data["releases"].Children<JObject>()
+                .Where(m => Version.Parse((string)m["version"]) > current)
+                .OrderByDescending(m => Version.Parse((string)m["version"]))
+                .FirstOrDefault();
+            var result = newest == null ? null : new JObject
+            {
+                ["newesProVersionCode"] = newest["version"],
+                ["attachmentId"] = newest["attachmentId"],
+                ["isMustUpdate"] = newest["isMustUpdate"],
+            };
+            return new JObject { ["status"] = 0, ["result"] = result };
+        }
+
+        /// <summary>
+        /// The package file of the release with this attachment id.
+        /// </summary>
+        private void Download(HttpListenerContext context, string attachmentId)
+        {
+            var release = _data["releases"].Children<JObject>().FirstOrDefault(m => (string)m["attachmentId"] == attachmentId);
+            if (release == null)
+            {
+                context.Response.StatusCode = 404;
+                return;
+            }
+            var bytes = File.ReadAllBytes(Path.Combine(_dataFolder, (string)release["file"]));
+            context.Response.ContentType = "application/zip";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
         }
 
         private static JObject Fail(string message)
