@@ -20,7 +20,7 @@ namespace Mvvm.Common.WindowExtensions
             if (model is IModelClose close)
                 close.CloseModel.CloseAction = () => window.Dispatcher.Invoke(window.Close);
 
-            if (model is IModelDialog dialog && dialog.DialogModel != null)
+            if (model is IModelDialog dialog)
             {
                 dialog.DialogModel.ShowDialogFunc = window.ShowDialog;
                 dialog.DialogModel.ShowDialogResultFunc = window.ShowDialogResult;
