@@ -58,12 +58,18 @@ namespace QualaRa.Tests
         }
 
         /// <summary>
-        /// The stand-in server on a free port, with its shipped data or the given folder.
+        /// The stand-in server and its broker on free ports, with its shipped data or the given folder.
         /// </summary>
         public static StandInServer StartServer(out int port, string dataFolder = null)
         {
+            return StartServer(out port, out _, dataFolder);
+        }
+
+        public static StandInServer StartServer(out int port, out int mqttPort, string dataFolder = null)
+        {
             port = FreePort();
-            return new StandInServer(port, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data"));
+            mqttPort = FreePort();
+            return new StandInServer(port, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data"), mqttPort);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the M2Mqtt package's client (not served by any registry): the members that
-// MainViewModel calls, handing on to an MQTTnet client.
+// MainViewModel calls, handing on to an MQTTnet client. Setting M2MQTT_BROKER to host:port points
+// every client at that broker instead, over plain MQTT (the stand-in cloud on this machine).
 using System;
 using System.Buffers;
 using System.Security.Authentication;
@@ -40,6 +41,14 @@ namespace uPLibrary.Networking.M2Mqtt
             _host = brokerHostName;
             _port = brokerPort;
             _secure = secure;
+            var broker = Environment.GetEnvironmentVariable("M2MQTT_BROKER");
+            if (!string.IsNullOrEmpty(broker))
+            {
+                var parts = broker.Split(':');
+                _host = parts[0];
+                _port = int.Parse(parts[1]);
+                _secure = false;
+            }
             _client.DisconnectedAsync += e =>
             {
                 if (e.ClientWasConnected)

@@ -1,7 +1,8 @@
-// Stand-in for the platform's web service (token and device registration) and the update server
-// (update info, package download), which can't be had: one HttpListener on 127.0.0.1, data from
-// its data folder (server.json, and the release packages it names).
-// Usage: PlatformServer <port> [dataFolder]
+// Stand-in for the platform's web service (token and device registration), the update server
+// (update info, package download) and the MQTT cloud, which can't be had: one HttpListener and one
+// MQTT broker (MQTTnet.Server, plain MQTT) on 127.0.0.1, data from its data folder (server.json,
+// and the release packages it names).
+// Usage: PlatformServer <port> [dataFolder] [mqttPort, 1883 if not given]
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -10,6 +11,9 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using MQTTnet;
+using MQTTnet.Server;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace QualaRa.PlatformServer
@@ -21,21 +25,32 @@ namespace QualaRa.PlatformServer
         private readonly string _dataFolder;
         private readonly ConcurrentDictionary<string, bool> _tokens = new ConcurrentDictionary<string, bool>();
         private readonly ConcurrentDictionary<string, JObject> _devices = new ConcurrentDictionary<string, JObject>();
+        private readonly MqttServer _mqttServer;
 
-        public StandInServer(int port, string dataFolder)
+        public StandInServer(int port, string dataFolder, int mqttPort)
         {
             _dataFolder = dataFolder;
             _data = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "server.json")));
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             _listener.Start();
             Task.Run(Listen);
+            var options = new MqttServerOptionsBuilder().WithDefaultEndpoint().WithDefaultEndpointPort(mqttPort)
+                .WithDefaultEndpointBoundIPAddress(IPAddress.Loopback).WithDefaultEndpointBoundIPV6Address(IPAddress.None).Build();
+            _mqttServer = new MqttServerFactory().CreateMqttServer(options);
+            _mqttServer.InterceptingPublishAsync += e =>
+            {
+                Console.WriteLine($"{e.ClientId} published on {e.ApplicationMessage.Topic}: {e.ApplicationMessage.ConvertPayloadToString()}");
+                return Task.CompletedTask;
+            };
+            _mqttServer.StartAsync().GetAwaiter().GetResult();
         }
 
         public static void Main(string[] args)
         {
             var dataFolder = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
-            using var server = new StandInServer(int.Parse(args[0]), dataFolder);
-            Console.WriteLine($"Listening on http://127.0.0.1:{args[0]}/ with data from {dataFolder}; Ctrl+C stops.");
+            var mqttPort = args.Length > 2 ? int.Parse(args[2]) : 1883;
+            using var server = new StandInServer(int.Parse(args[0]), dataFolder, mqttPort);
+            Console.WriteLine($"Listening on http://127.0.0.1:{args[0]}/ and mqtt://127.0.0.1:{mqttPort} with data from {dataFolder}; Ctrl+C stops.");
             Thread.Sleep(Timeout.Infinite);
         }
 
@@ -69,6 +84,9 @@ namespace QualaRa.PlatformServer
                         break;
                     case "api/wjshardware/register":
                         WriteJson(context, Register(request.Headers["token"], JObject.Parse(body)));
+                        break;
+                    case "api/cloud/shutdown":
+                        WriteJson(context, SendShutDown(JObject.Parse(body)));
                         break;
                     case "api/update/info":
                         WriteJson(context, UpdateInfo(request.QueryString["version"]));
@@ -123,6 +141,24 @@ namespace QualaRa.PlatformServer
         }
 
         /// <summary>
+        /// The cloud's shutdown command: {"subTime": ms}, or {} for an immediate one, on the shutdown
+        /// topic of the device that SN registered as.
+        /// </summary>
+        private JObject SendShutDown(JObject param)
+        {
+            if (!_devices.TryGetValue((string)param["deviceSN"] ?? "", out var device))
+                return Fail("设备未注册");
+            var command = new JObject();
+            if (param["subTime"] != null)
+                command["subTime"] = param["subTime"];
+            var message = new MqttApplicationMessageBuilder()
+                .WithTopic($"/{device["productKey"]}/{device["deviceName"]}/user/zldevicestate")
+                .WithPayload(command.ToString(Formatting.None)).Build();
+            _mqttServer.InjectApplicationMessage(new InjectedMqttApplicationMessage(message) { SenderClientId = "cloud" }).GetAwaiter().GetResult();
+            return new JObject { ["status"] = 1 };
+        }
+
+        /// <summary>
         /// The newest release above the given version (status 0 is success for the updater), or
         /// result null when there is none.
         /// </summary>
@@ -174,6 +210,7 @@ namespace QualaRa.PlatformServer
         public void Dispose()
         {
             _listener.Close();
+            _mqttServer.Dispose();
         }
     }
 }
