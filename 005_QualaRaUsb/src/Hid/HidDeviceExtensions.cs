@@ -111,7 +111,8 @@ private static bool? CheckStartDataEquals(byte[] receveData, byte[] startData, s
 {
 validData = null;
 byte[] data = GetValidReceiveData(receveData);
-if (data?.Length < startData.Length + 2)
+// A frame holds at least the header, two command bytes, the status byte and the checksum byte.
+if (data?.Length < startData.Length + 4)
 {
 return null;
 }
