@@ -78,8 +78,8 @@ namespace QualaRa.View
                     info.Arguments = "0";
                 }
                 // The launched process is not waited for, so each interval starts a new one
-                // regardless of the previous run.
-                Process.Start(info);
+                // regardless of the previous run. Its handle is released at once.
+                Process.Start(info)?.Dispose();
             }
             catch (Exception e)
             {

@@ -32,6 +32,7 @@ namespace QualaRa.View.Dialog
 
             this.Title = caption;
             this.TbMessage.Text = message;
+            this.BtnOk.Content = okButtonStr;
 
             ShowDialog();
             return true;
