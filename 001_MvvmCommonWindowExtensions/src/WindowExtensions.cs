@@ -42,9 +42,8 @@ namespace Mvvm.Common.WindowExtensions
             // leaves the window without drag.
             t.Loaded += (sender, args) =>
             {
-                var window = (UIElement) t;
                 //mouse down 항목 적용
-                var component = FindVisualChildByName<UIElement>(window, uiElementName);
+                var component = FindVisualChildByName<UIElement>(t, uiElementName);
                 if (component == null) return;
 
                 component.MouseLeftButtonDown += (s, e) =>
@@ -70,9 +69,8 @@ namespace Mvvm.Common.WindowExtensions
         {
             t.Loaded += (sender, args) =>
             {
-                var window = (UIElement)t;
                 //click 항목 적용
-                var button = FindVisualChildByName<Button>(window, minButtonName);
+                var button = FindVisualChildByName<Button>(t, minButtonName);
                 if (button == null) return;
 
                 button.Click += (s, e) =>
@@ -95,9 +93,8 @@ namespace Mvvm.Common.WindowExtensions
         {
             t.Loaded += (sender, args) =>
             {
-                var window = (UIElement)t;
                 //click 항목 적용
-                var button = FindVisualChildByName<Button>(window, closeButtonName);
+                var button = FindVisualChildByName<Button>(t, closeButtonName);
                 if (button == null) return;
 
                 button.Click += (s, e) =>
