@@ -67,9 +67,9 @@ namespace QualaRa.Tests
         public void Args_ChooseSelfUpdateOrBackground()
         {
             Assert.True(new[] { "selfupdate" }.GetIsSelfUpdate());
-            Assert.True(new[] { "0" }.GetIsBackgroudUpate());
+            Assert.True(new[] { "0" }.GetIsBackgroundUpdate());
             Assert.False(new string[0].GetIsSelfUpdate());
-            Assert.False(new string[0].GetIsBackgroudUpate());
+            Assert.False(new string[0].GetIsBackgroundUpdate());
         }
 
         [Fact]

@@ -31,29 +31,29 @@ namespace QualaRa.Update
                 Environment.Exit(0);
             }
 
-            var isBackUpdate = e.Args.GetIsBackgroudUpate();
+            var isBackUpdate = e.Args.GetIsBackgroundUpdate();
             // Exactly one AbstractUpdate is registered, chosen by the background flag.
-            var ar = BuilderExtensions.InitContainer(builer =>
+            var update = BuilderExtensions.InitContainer(builder =>
             {
                 if (isBackUpdate)
                 {
-                    builer.RegisterType<BackgroundUpdate>().As<AbstractUpdate>();
+                    builder.RegisterType<BackgroundUpdate>().As<AbstractUpdate>();
                 }
                 else
                 {
-                    builer.RegisterType<ForegroundUpdate>().As<AbstractUpdate>();
+                    builder.RegisterType<ForegroundUpdate>().As<AbstractUpdate>();
                 }
             }).Resolve<AbstractUpdate>();
 
-            ar.SetArgs(e.Args);
+            update.SetArgs(e.Args);
             // Registered before the check starts so the check can open windows.
-            ar.RegisterOpenChildWindow(OpenUpdateWindow);
-            ar.StartCheckUpdate();
+            update.RegisterOpenChildWindow(OpenUpdateWindow);
+            update.StartCheckUpdate();
         }
 
         private void OpenUpdateWindow(string targetname, Mvvm.Common.ViewModelBase viewmodel)
         {
-            if (viewmodel is ViewModel.UpdateModel.UpdateViewModel)
+            if (viewmodel is UpdateViewModel)
             {
                 MainWindow window = viewmodel.CreateWindow<MainWindow>().RegisterCloseButton("BtnClose")
                     .RegisterDrag("BrTitle");

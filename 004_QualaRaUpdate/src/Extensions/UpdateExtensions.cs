@@ -34,7 +34,7 @@ namespace QualaRa.Update.Extensions
             return args.FirstOrDefault() == SelfUpdateArg;
         }
 
-        public static bool GetIsBackgroudUpate(this string[] args)
+        public static bool GetIsBackgroundUpdate(this string[] args)
         {
             return args.FirstOrDefault() == BackgroundUpdateArg;
         }

@@ -12,7 +12,7 @@ namespace QualaRa.Update.ViewModel.UpdateModel
     /// <summary>
     /// 通用更新部分
     /// </summary>
-    internal abstract class AbstractUpdate : Mvvm.Common.IOpenWindow
+    internal abstract class AbstractUpdate : IOpenWindow
     {
         protected UpdateConfigInfo _configInfo;
         protected ProductVersionInfo _versionInfo;
@@ -60,7 +60,7 @@ namespace QualaRa.Update.ViewModel.UpdateModel
 
         protected UpdateViewModel GetUpdateViewModel()
         {
-            return ServiceLocator.Current.GetInstance<UpdateViewModel>(); ;
+            return ServiceLocator.Current.GetInstance<UpdateViewModel>();
         }
 
         #endregion
