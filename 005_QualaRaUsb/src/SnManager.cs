@@ -24,36 +24,36 @@ public static class SnManager
             if (!string.IsNullOrEmpty(sn))
             {
                 return sn;
-}
-Log.Common.LogHelper.Info("没有从hid中查找到设备，改从加密狗中查找");
-return await GetSnFromSecretDogAsync();
-}
-catch (Exception ex)
-    {
-        // Any failure in either source is logged and reported as null, so callers see one result
-        // for "no serial number".
-        Log.Common.LogHelper.Error(ex, true);
-        return null;
+            }
+            Log.Common.LogHelper.Info("没有从hid中查找到设备，改从加密狗中查找");
+            return await GetSnFromSecretDogAsync();
+        }
+        catch (Exception ex)
+        {
+            // Any failure in either source is logged and reported as null, so callers see one result
+            // for "no serial number".
+            Log.Common.LogHelper.Error(ex, true);
+            return null;
+        }
     }
-}
 
-/// <summary>
-/// 从HID中获取SN
-/// </summary>
-/// <returns></returns>
-private static Task<string> GetSnFromHidAsync()
-{
-    return HidManager.GetSnFromHidAsync();
-}
+    /// <summary>
+    /// 从HID中获取SN
+    /// </summary>
+    /// <returns></returns>
+    private static Task<string> GetSnFromHidAsync()
+    {
+        return HidManager.GetSnFromHidAsync();
+    }
 
-/// <summary>
-/// 从加密狗中获取SN
-/// </summary>
-/// <returns></returns>
-private static Task<string> GetSnFromSecretDogAsync()
-{
-    // The native dongle calls block, so they run on the thread pool to keep the caller
-    // asynchronous.
-    return Task.Run(SecretDogManager.GetDogNumber);
-}
+    /// <summary>
+    /// 从加密狗中获取SN
+    /// </summary>
+    /// <returns></returns>
+    private static Task<string> GetSnFromSecretDogAsync()
+    {
+        // The native dongle calls block, so they run on the thread pool to keep the caller
+        // asynchronous.
+        return Task.Run(SecretDogManager.GetDogNumber);
+    }
 }

@@ -36,16 +36,15 @@ namespace QualaRa.View
                 return;
             }
 
-
-               // The startup dialogs are modal and close before the tray icon exists, so the app
-               // must not end when its last window closes. Exits happen only through explicit
-               // calls such as Environment.Exit.
-               ShutdownMode = ShutdownMode.OnExplicitShutdown;
-                var initContainer = BuilderExtensions.InitContainer();
-                // The updater loop is started before Run, so it keeps running while Run blocks on
-                // the modal registration or error dialogs.
-                initContainer.Resolve<CheckUpdateOnTime>().StartCheck();
-                await initContainer.Resolve<StartProcedure>().Run();
+            // The startup dialogs are modal and close before the tray icon exists, so the app
+            // must not end when its last window closes. Exits happen only through explicit
+            // calls such as Environment.Exit.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            var initContainer = BuilderExtensions.InitContainer();
+            // The updater loop is started before Run, so it keeps running while Run blocks on
+            // the modal registration or error dialogs.
+            initContainer.Resolve<CheckUpdateOnTime>().StartCheck();
+            await initContainer.Resolve<StartProcedure>().Run();
         }
     }
 

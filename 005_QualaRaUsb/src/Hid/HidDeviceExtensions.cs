@@ -60,93 +60,93 @@ public static class HidDeviceExtensions
                     tryTimes++;
                     // Up to 5 writes in total, with 200 ms between them, before giving up.
                     if (tryTimes >= 5)
-{
-break;
-}
-await Task.Delay(200);
-}
-} while (isRead == false);
+                    {
+                        break;
+                    }
+                    await Task.Delay(200);
+                }
+            } while (isRead == false);
 
-if (isRead != true)
-{
-return (false, null);
-}
+            if (isRead != true)
+            {
+                return (false, null);
+            }
 
-return (true, validData);
-});
-}
+            return (true, validData);
+        });
+    }
 
-private static byte[] GetSendDeviceData(short cmd, byte[] data)
-{
-// Layout: 3 header bytes, 2 command bytes (big-endian), data, 1 checksum byte.
-var buffer = new byte[SendStartBytes.Length + 2 + data.Length + 1];
-Array.Copy(SendStartBytes, 0, buffer, 0, SendStartBytes.Length);
+    private static byte[] GetSendDeviceData(short cmd, byte[] data)
+    {
+        // Layout: 3 header bytes, 2 command bytes (big-endian), data, 1 checksum byte.
+        var buffer = new byte[SendStartBytes.Length + 2 + data.Length + 1];
+        Array.Copy(SendStartBytes, 0, buffer, 0, SendStartBytes.Length);
 
-buffer[SendStartBytes.Length] = (byte)(cmd >> 8);
-buffer[SendStartBytes.Length + 1] = (byte)cmd;
-Array.Copy(data, 0, buffer, SendStartBytes.Length + 2, data.Length);
+        buffer[SendStartBytes.Length] = (byte)(cmd >> 8);
+        buffer[SendStartBytes.Length + 1] = (byte)cmd;
+        Array.Copy(data, 0, buffer, SendStartBytes.Length + 2, data.Length);
 
-int index = buffer.Length - 1;
-// The checksum is the byte sum of the command and data, wrapping at 256. For cmd 0x0102 with 16
-// zero bytes it is 0x01 + 0x02 = 0x03.
-foreach (byte t in buffer[SendStartBytes.Length..^1])
-{
-buffer[index] += t;
-}
+        int index = buffer.Length - 1;
+        // The checksum is the byte sum of the command and data, wrapping at 256. For cmd 0x0102 with 16
+        // zero bytes it is 0x01 + 0x02 = 0x03.
+        foreach (byte t in buffer[SendStartBytes.Length..^1])
+        {
+            buffer[index] += t;
+        }
 
-return GetAddLengthSendDeviceData(buffer);
-}
+        return GetAddLengthSendDeviceData(buffer);
+    }
 
-private static byte[] GetAddLengthSendDeviceData(byte[] data)
-{
-// The frame starts at offset 2 and byte 1 holds its length. A 22-byte frame therefore fills bytes
-// 2..23 of the 32-byte report, so header, command and data together must stay within 30 bytes.
-var buffer = new byte[PacketBagLength];
-Array.Copy(data, 0, buffer, 2, data.Length);
-buffer[1] = (byte)data.Length;
-return buffer;
-}
+    private static byte[] GetAddLengthSendDeviceData(byte[] data)
+    {
+        // The frame starts at offset 2 and byte 1 holds its length. A 22-byte frame therefore fills bytes
+        // 2..23 of the 32-byte report, so header, command and data together must stay within 30 bytes.
+        var buffer = new byte[PacketBagLength];
+        Array.Copy(data, 0, buffer, 2, data.Length);
+        buffer[1] = (byte)data.Length;
+        return buffer;
+    }
 
-private static bool? CheckStartDataEquals(byte[] receveData, byte[] startData, short cmd, out byte[] validData)
-{
-validData = null;
-byte[] data = GetValidReceiveData(receveData);
-// A frame holds at least the header, two command bytes, the status byte and the checksum byte.
-if (data?.Length < startData.Length + 4)
-{
-return null;
-}
+    private static bool? CheckStartDataEquals(byte[] receiveData, byte[] startData, short cmd, out byte[] validData)
+    {
+        validData = null;
+        byte[] data = GetValidReceiveData(receiveData);
+        // A frame holds at least the header, two command bytes, the status byte and the checksum byte.
+        if (data?.Length < startData.Length + 4)
+        {
+            return null;
+        }
 
-int index = 0;
-for (; index < startData.Length; index++)
-{
-if (startData[index] != data[index])
-{
-return null;
-}
-}
+        int index = 0;
+        for (; index < startData.Length; index++)
+        {
+            if (startData[index] != data[index])
+            {
+                return null;
+            }
+        }
 
-// Command bytes are read big-endian, matching how they were sent.
-int cmdValue = ((data[index++]) & 0xff) << 8 | (data[index++] & 0xff);
-if (cmdValue != cmd)
-{
-return null;
-}
+        // Command bytes are read big-endian, matching how they were sent.
+        int cmdValue = ((data[index++]) & 0xff) << 8 | (data[index++] & 0xff);
+        if (cmdValue != cmd)
+        {
+            return null;
+        }
 
-if (data[index++] != 0)
-{
-return false;
-}
+        if (data[index++] != 0)
+        {
+            return false;
+        }
 
-// The payload is what lies between the status byte and the trailing checksum byte.
-validData = data[index..^1];
+        // The payload is what lies between the status byte and the trailing checksum byte.
+        validData = data[index..^1];
 
-return true;
-}
+        return true;
+    }
 
-private static byte[] GetValidReceiveData(byte[] data)
-{
-// Byte 1 of a received report gives the frame length, and the frame starts at offset 2.
-return data[2..(2 + data[1])];
-}
+    private static byte[] GetValidReceiveData(byte[] data)
+    {
+        // Byte 1 of a received report gives the frame length, and the frame starts at offset 2.
+        return data[2..(2 + data[1])];
+    }
 }
