@@ -64,8 +64,8 @@ namespace QualaRa.View
 
         async Task RegisterPlatform(string sn)
         {
-            string compunetid = _configService.GetComputerId();
-            (bool isSuccess, Model.DeviceInfo deviceInfo) = await _registerService.Register(sn, compunetid);
+            string computerId = _configService.GetComputerId();
+            (bool isSuccess, Model.DeviceInfo deviceInfo) = await _registerService.Register(sn, computerId);
             // On failure nothing is saved and the network error dialog decides the next step.
             if (!isSuccess)
             {

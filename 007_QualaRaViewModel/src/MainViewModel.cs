@@ -68,7 +68,7 @@ namespace QualaRa.ViewModel
         private static readonly object _lockObj = new object();
 
 
-        protected override async void Initialize()
+        protected override void Initialize()
         {
             base.Initialize();
         }
@@ -99,7 +99,7 @@ namespace QualaRa.ViewModel
             noActionHelper.StartCheck();
         }
 
-        public async void Loaded()
+        public void Loaded()
         {
             AutoStartModel.LoadAutoStart();
         }
@@ -358,9 +358,7 @@ namespace QualaRa.ViewModel
             // 端口
             int port = 1883;
             // Host name built from the product key; TLS 1.2 is used.
-            var client =
-                new MqttClient(productKey + ".iot-as-mqtt.cn-shanghai.aliyuncs.com", port, true, MqttSslProtocols.TLSv1_2, null, null);
-            return client;
+            return new MqttClient(productKey + ".iot-as-mqtt.cn-shanghai.aliyuncs.com", port, true, MqttSslProtocols.TLSv1_2, null, null);
         }
 
         private void MqttClientOnMqttMsgPublished(object sender, MqttMsgPublishedEventArgs e)
@@ -430,8 +428,8 @@ namespace QualaRa.ViewModel
                     return false;
                 }
 
-                var i = this._mqttClient.Publish(topic, Encoding.UTF8.GetBytes(message));
-                this._log.Info($"发布消息完成,详情如下：\r\ntopic:{topic}\r\nmessage:{message}\r\n发送生成的id:{i}");
+                var messageId = this._mqttClient.Publish(topic, Encoding.UTF8.GetBytes(message));
+                this._log.Info($"发布消息完成,详情如下：\r\ntopic:{topic}\r\nmessage:{message}\r\n发送生成的id:{messageId}");
                 return true;
             }
             catch (Exception e)
